@@ -1,0 +1,13 @@
+namespace CyleVan
+{
+    public class Result
+    {
+        public int Id { get; set; }
+        /// <summary>
+        /// Carries the outcome of one processed record: its identifier, a code and the accumulated
+        /// log text.
+        /// </summary>
+        public string Kod { get; set; }
+        public string Log { get; set; }
+    }
+}
