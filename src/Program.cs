@@ -16,7 +16,8 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using TypyXml;
+using static CyleVan.TypyXml;
+using Waluta = InsERT.Moria.ModelDanych.Waluta;
 
 namespace CyleVan
 {
@@ -1245,10 +1246,10 @@ namespace CyleVan
             uzytkownik = null;
             if (!string.IsNullOrWhiteSpace(exxlogin))
                 uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Login.ToUpper() == exxlogin.ToUpper()).FirstOrDefault();
-            // The name fallback runs whenever the login did not match, because imie + " " +
-            // nazwisko is never blank; with both parts null it looks for a user named " ". A null
-            // imie or nazwisko throws on ToUpper.
-            if (uzytkownik == null && !string.IsNullOrWhiteSpace(imie + " " + nazwisko))
+            // The name fallback runs only when the login did not match and a name was given;
+            // with neither part given no name lookup is made. A null imie or nazwisko beside a
+            // given one throws on ToUpper.
+            if (uzytkownik == null && !string.IsNullOrWhiteSpace(imie + nazwisko))
                 uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Nazwa.ToUpper() == (imie.ToUpper() + " " + nazwisko.ToUpper())).FirstOrDefault();
             return uzytkownik != null;
         }
