@@ -1246,10 +1246,10 @@ namespace CyleVan
             uzytkownik = null;
             if (!string.IsNullOrWhiteSpace(exxlogin))
                 uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Login.ToUpper() == exxlogin.ToUpper()).FirstOrDefault();
-            // The name fallback runs only when the login did not match and a name was given;
-            // with neither part given no name lookup is made. A null imie or nazwisko beside a
-            // given one throws on ToUpper.
-            if (uzytkownik == null && !string.IsNullOrWhiteSpace(imie + nazwisko))
+            // The name fallback runs only when the login did not match and a name was given:
+            // with neither part given, imie + " " + nazwisko is blank and no name lookup is made.
+            // A null imie or nazwisko beside a given one throws on ToUpper.
+            if (uzytkownik == null && !string.IsNullOrWhiteSpace(imie + " " + nazwisko))
                 uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Nazwa.ToUpper() == (imie.ToUpper() + " " + nazwisko.ToUpper())).FirstOrDefault();
             return uzytkownik != null;
         }
