@@ -130,7 +130,7 @@ namespace InsERT.Moria.Wydruki
             foreach (var p in d.Pozycje)
                 yield return ++lp + ". " + p.Asortyment.Symbol + " " + p.Asortyment.Nazwa + ": " + Formatowanie.Ilosc(p.Ilosc) + " " + p.JednostkaMiary?.Symbol
                     + " x " + Formatowanie.Kwota(p.Cena.NettoPoRabacie) + " = netto " + Formatowanie.Kwota(p.Wartosc.NettoPoRabacie)
-                    + ", VAT " + p.StawkaVat?.Symbol + " " + Formatowanie.Kwota(p.Wartosc.VatPoRabacie) + ", brutto " + Formatowanie.Kwota(p.Wartosc.BruttoPoRabacie);
+                    + ", VAT " + p.StawkaVat?.Symbol + ": " + Formatowanie.Kwota(p.Wartosc.VatPoRabacie) + ", brutto " + Formatowanie.Kwota(p.Wartosc.BruttoPoRabacie);
             yield return "";
             yield return "Razem netto: " + Formatowanie.Kwota(d.Wartosc.NettoPoRabacie) + "  VAT: " + Formatowanie.Kwota(d.Wartosc.VatPoRabacie) + "  brutto: " + Formatowanie.Kwota(d.Wartosc.BruttoPoRabacie) + " " + d.Waluta?.Symbol;
             yield return "Do zapłaty: " + Formatowanie.Kwota(d.KwotaDoZaplaty) + " " + d.Waluta?.Symbol;

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -91,6 +92,11 @@ namespace CyleVan.Tests
         public string Pole(string xpath)
         {
             return Baza().XPathSelectElement(xpath)?.Value;
+        }
+
+        public decimal Kwota(string xpath)
+        {
+            return decimal.Parse(Pole(xpath), CultureInfo.InvariantCulture);
         }
 
         public int Ile(string xpath)
