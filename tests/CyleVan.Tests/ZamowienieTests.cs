@@ -91,6 +91,20 @@ namespace CyleVan.Tests
         }
 
         [Fact]
+        public void ZamowienieOdKlientaBezPozycjiNieZapisujeSie()
+        {
+            using (var u = new Uruchomienie())
+            {
+                var w = u.Uruchom(u.Wiadomosc(Zamowienie("")));
+
+                Assert.Equal(1, w.Kod);
+                Assert.Contains("Błąd podczas zapisywania ZK:", w.Bledy);
+                Assert.Contains("Dokument musi mieć co najmniej jedną pozycję => Pozycje", w.Bledy);
+                Assert.Equal(1, u.Ile("//Dokumenty/*"));
+            }
+        }
+
+        [Fact]
         public void ZamowienieOdKlientaRezerwujeDostawe()
         {
             using (var u = new Uruchomienie())
