@@ -65,9 +65,8 @@ namespace CyleVan
                 log.AppendLine(string.Format(" [{0} ms]", Environment.TickCount - logtick));
             else
                 log.AppendLine();
-            // The "hh" format is a 12-hour clock with no AM/PM marker, so 09 and 21 o'clock print
-            // the same.
-            log.Append(DateTime.Now.ToString("yyyy.MM.dd hh.mm.ss") + " " + message);
+            // The "HH" format is a 24-hour clock, so 09 and 21 o'clock differ.
+            log.Append(DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + " " + message);
             logtick = Environment.TickCount;
         }
 
@@ -114,7 +113,6 @@ namespace CyleVan
             int exitcode = 1;
             try
             {
-                try
                 {
                     // Input is validated in the static constructor before Main runs, so input,
                     // Konfimport and Ekspkonf are expected to be set here; the static
@@ -140,21 +138,17 @@ namespace CyleVan
                         finally
                         {
                             // The connection is released even when a handler throws, because Exit
-                            // in the outer finally would otherwise end the process while the
-                            // session is still open.
+                            // in the outer catch would otherwise end the process while the session
+                            // is still open.
                             sfera.Dispose();
                             sfera = null;
                         }
                     }
                 }
-                finally
-                {
-                    // Environment.Exit runs in the finally block, so an exception from the
-                    // Przetworz methods never reaches the catch below. The process ends with
-                    // whatever exitcode held when the exception was thrown, which is 1 unless an
-                    // earlier handler had already set 0.
-                    Exit(exitcode); // eat exceptions and exit 1
-                }
+                // Exit runs only when processing ends without an exception; an exception from
+                // the Przetworz methods or the dispose reaches the catch below, which reports it
+                // and exits 1.
+                Exit(exitcode);
             }
             catch (Exception e)
             {
@@ -1248,9 +1242,9 @@ namespace CyleVan
                 uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Login.ToUpper() == exxlogin.ToUpper()).FirstOrDefault();
             // The name fallback runs only when the login did not match and a name was given:
             // with neither part given, imie + " " + nazwisko is blank and no name lookup is made.
-            // A null imie or nazwisko beside a given one throws on ToUpper.
+            // A null imie or nazwisko beside a given one joins as an empty part.
             if (uzytkownik == null && !string.IsNullOrWhiteSpace(imie + " " + nazwisko))
-                uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Nazwa.ToUpper() == (imie.ToUpper() + " " + nazwisko.ToUpper())).FirstOrDefault();
+                uzytkownik = sfera.Uzytkownicy().Dane.Wszystkie().Where(u => u.Nazwa.ToUpper() == (imie + " " + nazwisko).ToUpper()).FirstOrDefault();
             return uzytkownik != null;
         }
 
