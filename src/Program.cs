@@ -496,7 +496,7 @@ namespace CyleVan
                     // Procent is a fraction. For example, Rabatproc -5 matches a discount with
                     // Procent 0.05. Only RodzajRabatu 2 is considered, and no match clears the
                     // discount.
-                    obj.Dane.Rabat = sfera.Rabaty().Znajdz(r => (decimal)-1 * k.Rabatproc / (decimal)100 == r.Procent && r.RodzajRabatu == 2)?.Dane;
+                    obj.Dane.Rabat = sfera.Rabaty().Znajdz(r => -1 * k.Rabatproc / 100 == r.Procent && r.RodzajRabatu == 2)?.Dane;
                     step = 15;
                     obj.Dane.LimitKredytuKupieckiego = k.Limitwartosc;
                     step = 16;
@@ -1004,7 +1004,7 @@ namespace CyleVan
             bledy = new List<string>();
             // A document whose configuration has no print-template type cannot be printed, and
             // this is reported as an error instead of an exception.
-            TypWzorcaWydruku? typWzorca = (dokument.Konfiguracja.TypWzorcaWydruku != null ? (TypWzorcaWydruku?)dokument.Konfiguracja.TypWzorcaWydruku : (TypWzorcaWydruku?)null);
+            TypWzorcaWydruku? typWzorca = (TypWzorcaWydruku?)dokument.Konfiguracja.TypWzorcaWydruku;
             if (typWzorca == null)
             {
                 bledy = bledy.Append("Dokument nie ma przypisanego typu wzorca dokumentu");
@@ -1025,7 +1025,7 @@ namespace CyleVan
         private static void EksportujKDS(Uchwyt sfera, Dokument dokument, WzorzecWydruku wzorzecWydruku, string katalog, string filename, out IEnumerable<string> bledy)
         {
             bledy = new List<string>();
-            TypWzorcaWydruku? typWzorca = (dokument.Konfiguracja.TypWzorcaWydruku != null ? (TypWzorcaWydruku?)dokument.Konfiguracja.TypWzorcaWydruku : (TypWzorcaWydruku?)null);
+            TypWzorcaWydruku? typWzorca = (TypWzorcaWydruku?)dokument.Konfiguracja.TypWzorcaWydruku;
             if (typWzorca == null)
             {
                 bledy = bledy.Append("Dokument nie ma przypisanego typu wzorca dokumentu");

@@ -91,7 +91,7 @@ namespace CyleVan
                     return filename;
                 // The replaced set covers path separators, wildcards, quotes, pipes and tab (char
                 // 9). Other control characters pass through unchanged.
-                char[] delimiter = new char[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|', (char)9 };
+                char[] delimiter = new char[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|', '\t' };
                 string res = filename;
                 foreach (var ch in delimiter)
                     res = res.Replace(ch, rep);
