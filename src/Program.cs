@@ -44,9 +44,9 @@ namespace CyleVan
             logtick = Environment.TickCount;
             Log("Uruchomienie aplikacji");
             Log(Environment.CommandLine ?? "");
-            if (!ReadArgs()) Exit(1);
+            if (!ReadArgs()) Exit(Consts.ExitCodes.ExitCodeError);
             Log("Wczytywanie danych wejściowych");
-            if (!ReadInput()) Exit(1);
+            if (!ReadInput()) Exit(Consts.ExitCodes.ExitCodeError);
             // InsERT assemblies are not next to the executable, so every load of them goes through
             // Resolver, which looks under apppath. This handler must be registered before the
             // first method that uses an InsERT type is compiled, which is why InsERT calls are
@@ -99,7 +99,7 @@ namespace CyleVan
                 Console.Error.WriteLine("Katalog główny aplikacji: \"" + apppath + "\"");
                 // A missing InsERT assembly ends the whole process with code 1 at once, instead of
                 // letting the load fail with an exception.
-                Exit(1);
+                Exit(Consts.ExitCodes.ExitCodeError);
             }
             catch (Exception e)
             {
@@ -110,7 +110,7 @@ namespace CyleVan
 
         private static void Main(string[] args)
         {
-            int exitcode = 1;
+            int exitcode = Consts.ExitCodes.ExitCodeError;
             try
             {
                 {
@@ -153,7 +153,7 @@ namespace CyleVan
             catch (Exception e)
             {
                 Console.Error.WriteLine("W czasie działania aplikacji CyleVan.exe wystąpił wyjątek: \"" + e.Message + "\"");
-                Exit(1);
+                Exit(Consts.ExitCodes.ExitCodeError);
             }
         }
 
@@ -201,7 +201,7 @@ namespace CyleVan
                 if (t == null)
                 {
                     Console.Error.WriteLine("Nieprawidłowe dane towaru (puste)!");
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
                 // The symbol is compared case-insensitively against every product, so "abc" and
                 // "ABC" count as duplicates. This loads all products through Wszystkie(); a null
@@ -210,7 +210,7 @@ namespace CyleVan
                 if (sfera.Asortymenty().Dane.Wszystkie().Where(a => a.Symbol.ToUpper() == t.Skrotnazwy.ToUpper()).FirstOrDefault() != null)
                 {
                     Console.Error.WriteLine("Istnieje już towar o symbolu: " + t.Skrotnazwy);
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
                 using (var obj = sfera.Asortymenty().Utworz())
                 {
@@ -295,13 +295,13 @@ namespace CyleVan
                     if (obj.Zapisz())
                     {
                         Console.WriteLine(Extensions.Serialize(new Result() { Id = obj.Dane.Id, Kod = obj.Dane.Symbol, Log = log.ToString() }));
-                        return 0;
+                        return Consts.ExitCodes.ExitCodeSuccess;
                     }
                     else
                     {
                         Console.Error.WriteLine("Błąd podczas zapisywania towaru:");
                         WypiszKomunikatyBledow(obj);
-                        return 1;
+                        return Consts.ExitCodes.ExitCodeError;
                     }
                 }
             }
@@ -309,7 +309,7 @@ namespace CyleVan
             {
                 Console.Error.WriteLine("Błąd w czasie przetwarzania towaru: \"" + e.Message + "\"");
             }
-            return 1;
+            return Consts.ExitCodes.ExitCodeError;
         }
 
         private static int PrzetworzKontrahenta(Kontrahent k)
@@ -322,14 +322,14 @@ namespace CyleVan
                 if (k == null)
                 {
                     Console.Error.WriteLine("Nieprawidłowe dane kontrahenta (puste)!");
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
                 // A partner whose symbol already exists, or one found through its external id, is
                 // rejected, so this bridge never updates an existing partner.
                 if (SzukajPodmiotu(k, out var istniejacy))
                 {
                     Console.Error.WriteLine("Istnieje już klient o takim symbolu: " + k.Skrotnazwy);
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
 
                 step = 1;
@@ -480,12 +480,12 @@ namespace CyleVan
                         var poziomcenid = 0;
                         switch (k.Grupacenowa)
                         {
-                            case 0: poziomcenid = input.Konfimport.IdCennikaDetal(); break;
-                            case 1: poziomcenid = input.Konfimport.IdCennikaA(); break;
-                            case 2: poziomcenid = input.Konfimport.IdCennikaB(); break;
-                            case 3: poziomcenid = input.Konfimport.IdCennikaC(); break;
-                            case 4: poziomcenid = input.Konfimport.IdCennikaD(); break;
-                            case 5: poziomcenid = input.Konfimport.IdCennikaZakup(); break;
+                            case Consts.GRUPACENOWA.DETAL: poziomcenid = input.Konfimport.IdCennikaDetal(); break;
+                            case Consts.GRUPACENOWA.A: poziomcenid = input.Konfimport.IdCennikaA(); break;
+                            case Consts.GRUPACENOWA.B: poziomcenid = input.Konfimport.IdCennikaB(); break;
+                            case Consts.GRUPACENOWA.C: poziomcenid = input.Konfimport.IdCennikaC(); break;
+                            case Consts.GRUPACENOWA.D: poziomcenid = input.Konfimport.IdCennikaD(); break;
+                            case Consts.GRUPACENOWA.ZAKUP: poziomcenid = input.Konfimport.IdCennikaZakup(); break;
                         }
                         var pc = sfera.Cenniki().Znajdz(c => c.Id == poziomcenid)?.Dane.PoziomCen;
                         obj.Dane.PoziomCen = pc;
@@ -508,13 +508,13 @@ namespace CyleVan
                         // Closes the last log line before it is serialized into the result.
                         log.AppendLine();
                         Console.WriteLine(Extensions.Serialize(new Result() { Id = obj.Dane.Id, Kod = obj.Dane.Sygnatura.PelnaSygnatura, Log = log.ToString() }));
-                        return 0;
+                        return Consts.ExitCodes.ExitCodeSuccess;
                     }
                     else
                     {
                         Console.Error.WriteLine("Błąd podczas zapisywania kontrahenta:");
                         WypiszKomunikatyBledow(obj);
-                        return 1;
+                        return Consts.ExitCodes.ExitCodeError;
                     }
                 }
             }
@@ -522,7 +522,7 @@ namespace CyleVan
             {
                 Console.Error.WriteLine("Błąd w czasie przetwarzania kontrahenta (" + step.ToString() + "): \"" + e.Message + "\"");
             }
-            return 1;
+            return Consts.ExitCodes.ExitCodeError;
         }
 
         private static int PrzetworzZamowienie(Zamhead z)
@@ -530,7 +530,7 @@ namespace CyleVan
             if (z == null)
             {
                 Console.Error.WriteLine("Nieprawidłowe dane zamówienia (puste)!");
-                return 1;
+                return Consts.ExitCodes.ExitCodeError;
             }
             // Idtypu 1 means a customer order, unless its category is listed in
             // ZAMHEAD_ZD_IDKATEGORII, in which case it becomes a supplier order. Every other
@@ -562,7 +562,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Brak kontrahenta o symbolu " + z.Kontrahent.Skrotnazwy + "!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                         step = 3; // odbiorca
                         // The recipient defaults to the buyer when it is missing or not found.
@@ -591,7 +591,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Nie istnieje waluta o symbolu " + z.Waluta.Kod + "!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
 
                         step = 5; // konfiguracja na ZK
@@ -623,7 +623,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Nie znaleziono magazynu o kodzie: \"" + z.Magazyn?.Infostring + "\"!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                         step = 12; // operator
                         // An operator that cannot be matched is not an error; the issuer is left
@@ -646,13 +646,13 @@ namespace CyleVan
                                 if (!SzukajJednostkiMiary(pozycja.Jednostka?.Nazwa, out var jednostka))
                                 {
                                     Console.Error.WriteLine("Nie znaleziono jednostki miary o nazwie " + pozycja.Jednostka?.Nazwa + "!");
-                                    return 1;
+                                    return Consts.ExitCodes.ExitCodeError;
                                 }
                                 step = 16; // szukaj stawki VAT
                                 if (!SzukajStawkiVat(pozycja.VAT.Nazwa, out var stawkavat))
                                 {
                                     Console.Error.WriteLine("Nie znaleziono stawki VAT o nazwie " + pozycja.VAT.Nazwa + "!");
-                                    return 1;
+                                    return Consts.ExitCodes.ExitCodeError;
                                 }
                                 step = 17; // dodaj pozycję
                                 // Lines are added by symbol, not by object. The unit is found by
@@ -687,7 +687,7 @@ namespace CyleVan
                                         if (!czymoznarozbic.Value)
                                         {
                                             Console.Error.WriteLine("Dla towaru o symbolu " + pozycja.Towar.Skrotnazwy + " nie można wykonać rozbicia pozycji (" + czymoznarozbic.Description + ") !");
-                                            return 1;
+                                            return Consts.ExitCodes.ExitCodeError;
                                         }
                                         var rozbicie = (IRozbiciePozycjiRozchodowe)dokzr.RozpocznijRozbicie(poz);                                        
                                         foreach (var rp in rozbicie.Pozycje)
@@ -706,11 +706,11 @@ namespace CyleVan
                                             else
                                             {
                                                 Console.Error.WriteLine("Dla towaru o symbolu " + pozycja.Towar.Skrotnazwy + " przekroczono dostępną ilość w dostawie o kodzie "+ pozycja.Modyfikator + " !");
-                                                return 1;
+                                                return Consts.ExitCodes.ExitCodeError;
                                             }
                                         } else {
                                             Console.Error.WriteLine("Dla towaru o symbolu " + pozycja.Towar.Skrotnazwy + " nie znaleziono dostawy o kodzie "+ pozycja.Modyfikator + "!");
-                                            return 1;
+                                            return Consts.ExitCodes.ExitCodeError;
                                         }
                                         // The split only takes effect once it is finished; if the
                                         // loop exits early with return 1, it is left unfinished
@@ -722,7 +722,7 @@ namespace CyleVan
                             else
                             {
                                 Console.Error.WriteLine("Nie istnieje towar o symbolu " + pozycja.Towar.Skrotnazwy + "!");
-                                return 1;
+                                return Consts.ExitCodes.ExitCodeError;
                             }
                         }
                         step = 21; // przelicz
@@ -732,12 +732,12 @@ namespace CyleVan
                         step = 22; // płatność
                         // Payment form 1 is cash paid at once and 3 is a bank transfer with a
                         // deferred term. Any other value adds no payment.
-                        if (z.Idformyplatnosci == 1)
+                        if (z.Idformyplatnosci == Consts.IDFORMYPLATNOSCI.GOTOWKA)
                         {
                             step = 221; // gotówka
                             obj.Platnosci.DodajPlatnoscNatychmiastowa(sfera.FormyPlatnosci().DaneDomyslne.GotowkaPLN, obj.Dane.KwotaDoZaplaty);
                         }
-                        else if (z.Idformyplatnosci == 3)
+                        else if (z.Idformyplatnosci == Consts.IDFORMYPLATNOSCI.PRZELEW)
                         {
                             step = 222; // przelew
                             obj.Platnosci.DodajPlatnoscOdroczona(obj.Dane.KwotaDoZaplaty, z.Terminplatnosci);
@@ -771,24 +771,24 @@ namespace CyleVan
                                         {
                                             Console.Error.WriteLine("Błąd podczas generowania FS do ZK (wyeksportowano tylko zamówienie) :");
                                             WypiszKomunikatyBledow(dok);
-                                            return 1;
+                                            return Consts.ExitCodes.ExitCodeError;
                                         }
                                     }
                                 }
                                 else
                                 {
                                     Console.Error.WriteLine("Generować można tylko FS (wyeksportowano tylko zamówienie)");
-                                    return 1;
+                                    return Consts.ExitCodes.ExitCodeError;
                                 }
                             }
                             Console.WriteLine(Extensions.Serialize(new Result() { Id = obj.Dane.Id, Kod = obj.Dane.NumerWewnetrzny.PelnaSygnatura, Log = log.ToString() }));
-                            return 0;
+                            return Consts.ExitCodes.ExitCodeSuccess;
                         }
                         else
                         {
                             Console.Error.WriteLine("Błąd podczas zapisywania ZK:");
                             WypiszKomunikatyBledow(obj);
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                     }
                 }
@@ -803,7 +803,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Brak kontrahenta o symbolu " + z.Kontrahent.Skrotnazwy + "!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                         if (SzukajPodmiotu(z.Odbiorca, out var odbiorca))
                             obj.Dane.Odbiorca = odbiorca;
@@ -823,7 +823,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Nie istnieje waluta o symbolu " + z.Waluta.Kod + "!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                         var tmp = WartoscPola(z, "ZAMHEAD_FLAGAWLASNA_ZD");
                         if (tmp != "")
@@ -838,7 +838,7 @@ namespace CyleVan
                         else
                         {
                             Console.Error.WriteLine("Nie znaleziono magazynu o kodzie: \"" + z.Magazyn?.Infostring + "\"!");
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                         if (SzukajUzytkownika(z.Operator?.Exxlogin, z.Operator?.Imie, z.Operator?.Nazwisko, out var uzytkownik))
                         {
@@ -851,12 +851,12 @@ namespace CyleVan
                                 if (!SzukajJednostkiMiary(pozycja.Jednostka?.Nazwa, out var jednostka))
                                 {
                                     Console.Error.WriteLine("Nie znaleziono jednostki miary o nazwie " + pozycja.Jednostka?.Nazwa + "!");
-                                    return 1;
+                                    return Consts.ExitCodes.ExitCodeError;
                                 }
                                 if (!SzukajStawkiVat(pozycja.VAT.Nazwa, out var stawkavat))
                                 {
                                     Console.Error.WriteLine("Nie znaleziono stawki VAT o nazwie " + pozycja.VAT.Nazwa + "!");
-                                    return 1;
+                                    return Consts.ExitCodes.ExitCodeError;
                                 }
                                 var poz = obj.Pozycje.Dodaj(towar.Symbol, jednostka.Symbol, pozycja.Ilosc);
                                 poz.Magazyn = obj.Dane.Magazyn ?? poz.Magazyn;
@@ -869,11 +869,11 @@ namespace CyleVan
                             else
                             {
                                 Console.Error.WriteLine("Nie istnieje towar o symbolu " + pozycja.Towar.Skrotnazwy + "!");
-                                return 1;
+                                return Consts.ExitCodes.ExitCodeError;
                             }
                         }
                         obj.Przelicz();
-                        if (z.Idformyplatnosci == 1)
+                        if (z.Idformyplatnosci == Consts.IDFORMYPLATNOSCI.GOTOWKA)
                         {
                             obj.Dane.FormaPlatnosci = sfera.FormyPlatnosci().DaneDomyslne.GotowkaPLN;
                             // For cash, the payment is built from the document's total and then
@@ -887,7 +887,7 @@ namespace CyleVan
                                 p.KursWalutyDokumentu.DataKursu = z.Kursdata;
                             }
                         }
-                        else if (z.Idformyplatnosci == 3)
+                        else if (z.Idformyplatnosci == Consts.IDFORMYPLATNOSCI.PRZELEW)
                         {
                             obj.Dane.FormaPlatnosci = sfera.FormyPlatnosci().DaneDomyslne.Przelew;
                             // For a transfer, the gross amount after discount is deferred, and the
@@ -897,13 +897,13 @@ namespace CyleVan
                         if (obj.Zapisz())
                         {
                             Console.WriteLine(Extensions.Serialize(new Result() { Id = obj.Dane.Id, Kod = obj.Dane.NumerWewnetrzny.PelnaSygnatura, Log = log.ToString() }));
-                            return 0;
+                            return Consts.ExitCodes.ExitCodeSuccess;
                         }
                         else
                         {
                             Console.Error.WriteLine("Błąd podczas zapisywania ZD:");
                             WypiszKomunikatyBledow(obj);
-                            return 1;
+                            return Consts.ExitCodes.ExitCodeError;
                         }
                     }
                 }
@@ -912,7 +912,7 @@ namespace CyleVan
             {
                 Console.Error.WriteLine("Błąd w czasie przetwarzania zamówienia (" + step.ToString() + "): \"" + e.Message + "\"");
             }
-            return 1;
+            return Consts.ExitCodes.ExitCodeError;
         }
 
         private static int PrzetworzFakture(Fakhead f)
@@ -922,7 +922,7 @@ namespace CyleVan
                 if (f == null)
                 {
                     Console.Error.WriteLine("Nieprawidłowe dane faktury (puste)!");
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
                 string katalog = input.Ekspkonf.GetParam("EKSPORT_KATALOG", "");
                 // The document number also names the file, with invalid characters replaced by
@@ -935,7 +935,7 @@ namespace CyleVan
                 if (File.Exists(filep))
                 {
                     Console.Error.WriteLine("W czasie pobierania pliku '" + filep + "' wystąpił błąd: nie można usunąć pliku");
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
                 IEnumerable<string> blad = new List<string>();
                 if (SzukajDokumentu(f.Numer_str, out var dokument))
@@ -983,20 +983,20 @@ namespace CyleVan
                 if (blad.Count() <= 0)
                 {
                     Console.WriteLine(Extensions.Serialize(new Result() { Id = f.Id, Kod = f.Numer_str, Log = log.ToString() }));
-                    return 0;
+                    return Consts.ExitCodes.ExitCodeSuccess;
                 }
                 else
                 {
                     Console.Error.WriteLine("Błąd podczas pobierania faktury:");
                     WypiszKomunikatyBledow2(blad);
-                    return 1;
+                    return Consts.ExitCodes.ExitCodeError;
                 }
             }
             catch (Exception e)
             {
                 Console.Error.WriteLine("Błąd w czasie pobierania faktury: \"" + e.Message + "\"");
             }
-            return 1;
+            return Consts.ExitCodes.ExitCodeError;
         }
 
         private static void EksportujDS(Uchwyt sfera, Dokument dokument, WzorzecWydruku wzorzecWydruku, string katalog, string filename, out IEnumerable<string> bledy)
