@@ -399,7 +399,7 @@ namespace CyleVan
                     list.Add(k.Telefonkomorkowy);
                     list.Add(k.Telefon1);
                     list.Add(k.Telefon2);
-                    var b = false;
+                    var dodanoPodstawowy = false;
                     foreach (var t in list)
                     {
                         if (!string.IsNullOrWhiteSpace(t))
@@ -408,8 +408,8 @@ namespace CyleVan
                             obj.Dane.Kontakty.Add(kt);
                             kt.Rodzaj = sfera.RodzajeKontaktu().DaneDomyslne.Telefon;
                             kt.Wartosc = t;
-                            if (!b) kt.Podstawowy = true;
-                            b = true;
+                            if (!dodanoPodstawowy) kt.Podstawowy = true;
+                            dodanoPodstawowy = true;
                         }
                     }
                     step = 7;
@@ -595,15 +595,15 @@ namespace CyleVan
                         }
 
                         step = 5; // konfiguracja na ZK
-                        var tmp = WartoscPola(z, "ZAMHEAD_REALIZUJJAKO_ZK");
+                        var wartosc = WartoscPola(z, "ZAMHEAD_REALIZUJJAKO_ZK");
                         // An empty configuration value leaves the defaults in place. A non-empty
                         // value that matches nothing sets the field to null.
-                        if (tmp != "")
-                            obj.Dane.KonfiguracjaRealizujacego = sfera.Konfiguracje().Dane.Wszystkie().Where(k => k.Symbol.ToUpper() == tmp.ToUpper()).FirstOrDefault();
+                        if (wartosc != "")
+                            obj.Dane.KonfiguracjaRealizujacego = sfera.Konfiguracje().Dane.Wszystkie().Where(k => k.Symbol.ToUpper() == wartosc.ToUpper()).FirstOrDefault();
                         step = 6; // flaga
-                        tmp = WartoscPola(z, "ZAMHEAD_FLAGAWLASNA_ZK");
-                        if (tmp != "")
-                            obj.Dane.FlagaWlasna = sfera.FlagiWlasne().Dane.Wszystkie().Where(f => f.Nazwa.ToUpper() == tmp.ToUpper()).FirstOrDefault();
+                        wartosc = WartoscPola(z, "ZAMHEAD_FLAGAWLASNA_ZK");
+                        if (wartosc != "")
+                            obj.Dane.FlagaWlasna = sfera.FlagiWlasne().Dane.Wszystkie().Where(f => f.Nazwa.ToUpper() == wartosc.ToUpper()).FirstOrDefault();
                         step = 7; // numer zewnętrzny
                         // The external number defaults to the source NUMERSTR field. The prefix
                         // and suffix are shared with the subtitle, so they wrap both values.
@@ -825,9 +825,9 @@ namespace CyleVan
                             Console.Error.WriteLine("Nie istnieje waluta o symbolu " + z.Waluta.Kod + "!");
                             return Consts.ExitCodes.ExitCodeError;
                         }
-                        var tmp = WartoscPola(z, "ZAMHEAD_FLAGAWLASNA_ZD");
-                        if (tmp != "")
-                            obj.Dane.FlagaWlasna = sfera.FlagiWlasne().Dane.Wszystkie().Where(f => f.Nazwa.ToUpper() == tmp.ToUpper()).FirstOrDefault();
+                        var wartosc = WartoscPola(z, "ZAMHEAD_FLAGAWLASNA_ZD");
+                        if (wartosc != "")
+                            obj.Dane.FlagaWlasna = sfera.FlagiWlasne().Dane.Wszystkie().Where(f => f.Nazwa.ToUpper() == wartosc.ToUpper()).FirstOrDefault();
                         obj.Dane.NumerZewnetrzny = WartoscPola(z, "ZAMHEAD_NUMERZEWNETRZNY_ZD", "NUMERSTR", "ZAMHEAD_NUMERZEWNETRZNY_ZD_PREFIX", "ZAMHEAD_NUMERZEWNETRZNY_ZD_SUFIX");
                         obj.Dane.Podtytul = WartoscPola(z, "ZAMHEAD_PODTYTUL_ZD", "", "ZAMHEAD_NUMERZEWNETRZNY_ZD_PREFIX", "ZAMHEAD_NUMERZEWNETRZNY_ZD_SUFIX");
                         obj.Dane.Uwagi = Uwagi(z);
@@ -988,7 +988,7 @@ namespace CyleVan
                 else
                 {
                     Console.Error.WriteLine("Błąd podczas pobierania faktury:");
-                    WypiszKomunikatyBledow2(blad);
+                    WypiszKomunikatyBledow(blad);
                     return Consts.ExitCodes.ExitCodeError;
                 }
             }
@@ -1331,7 +1331,7 @@ namespace CyleVan
                 Console.Error.WriteLine(k.Tresc + " => " + string.Join(", ", k.NazwyPol));
         }
 
-        private static void WypiszKomunikatyBledow2(IEnumerable<string> komunikatyBledow)
+        private static void WypiszKomunikatyBledow(IEnumerable<string> komunikatyBledow)
         {
             foreach (var komunikat in komunikatyBledow)
                 Console.Error.WriteLine(komunikat);

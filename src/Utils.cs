@@ -334,12 +334,12 @@ namespace CyleVan
         //############################################
 
         // nowe kody http://www.tldp.org/LDP/abs/html/exitcodes.html
+        /// <summary>
+        /// Process exit codes. Values other than 0 and 1 distinguish termination, warning and
+        /// timeout.
+        /// </summary>
         public static class ExitCodes
         {
-            /// <summary>
-            /// Process exit codes. Values other than 0 and 1 distinguish termination, warning and
-            /// timeout.
-            /// </summary>
             public const int ExitCodeSuccess = 0;
             public const int ExitCodeError = 1;
             public const int ExitCodeTerminated = 2;
